@@ -261,7 +261,7 @@ public class GameManager : MonoBehaviour
         Cursor.SetCursor(null, Vector2.zero, CursorMode.Auto);
         // The split hand costs a second stake equal to the bet, but dineroApuesta is not raised.
         dineroTotal -= dineroApuesta;
-        dineroEnJuegoTxt.GetComponent<Text>().text = "$" + dineroApuesta.ToString() + " en juego";
+        dineroEnJuegoTxt.GetComponent<Text>().text = "$" + (dineroApuesta * 2).ToString() + " en juego";
         // The second card moves to the split hand; the first stays as the main hand.
         manoJugador.RemoveAt(manoJugador.Count-1);
         manoJugadorSplit.Add(cartaSplit.GetComponent<Carta>().valor);
@@ -337,6 +337,7 @@ public class GameManager : MonoBehaviour
                     botonDoblar.SetActive(false);
                     botonPedir.SetActive(false);
                     botonPasar.SetActive(false);
+                    cartaVolteada.GetComponent<Carta>().Cara();
                     StartCoroutine(IAJugando());
                     panelSplit.SetActive(false);
                 }
