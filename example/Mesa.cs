@@ -17,9 +17,9 @@ public static class Mesa
     public static Text dineroTotalTxt, dineroApuestaTxt, veredictoTxt;
     public static Transform[] PManoJ, PManoJSplit, PManoC;
     public static Texture2D cursorTexture;
-    public static GameManager juego;
-    public static PrefManager preferencias;
-    public static CursorController cursor;
+    static GameManager juego;
+    static PrefManager preferencias;
+    static CursorController cursor;
 
     /// <summary>
     /// Builds scene 0, the table; the host registers it with the engine.

@@ -171,13 +171,8 @@ public class MesaTests
     }
 
     [Fact]
-    public void ElEmpateDevuelveLaApuestaYPasarsePierdeAunqueLaCasaSePase()
+    public void PasarseDe21PierdeAunqueLaCasaSePase()
     {
-        Repartir(50, 10);
-        Pulsar("Btn_pasar 1");
-        Assert.Equal("¡Empate!", Mesa.veredictoTxt.text);
-        Pulsar("Btn_Rejugar");
-        Assert.Equal("Tu dinero: $500", Mesa.dineroTotalTxt.text);
         Repartir(50, 6);
         Trucar(10);
         Pulsar("Btn_pedir 1");
@@ -196,6 +191,7 @@ public class MesaTests
         Assert.Equal("$100 en juego", Mesa.dineroEnJuegoTxt.GetComponent<Text>().text);
         Motor.Correr();
         Assert.Equal(new[] { 5, 5, 10 }, Valores(Mesa.PManoJ));
+        // A tie gives the doubled stake back.
         Assert.Equal("¡Empate!", Mesa.veredictoTxt.text);
         Pulsar("Btn_Rejugar");
         Assert.Equal("Tu dinero: $500", Mesa.dineroTotalTxt.text);

@@ -15,8 +15,8 @@ namespace UnityEngine
         /// The code that builds each scene, by its number; the host registers it.
         /// </summary>
         public static Dictionary<int, Action> Escenas = new Dictionary<int, Action>();
-        public static List<GameObject> Objetos = new List<GameObject>();
-        public static double Tiempo;
+        internal static List<GameObject> Objetos = new List<GameObject>();
+        static double tiempo;
         /// <summary>
         /// Set by Application.Quit: the host's loop ends.
         /// </summary>
@@ -58,7 +58,7 @@ namespace UnityEngine
             if(rutina.pasos.MoveNext())
             {
                 WaitForSeconds espera = rutina.pasos.Current as WaitForSeconds;
-                rutina.despertar = Tiempo + (espera == null ? 0 : espera.segundos);
+                rutina.despertar = tiempo + (espera == null ? 0 : espera.segundos);
                 rutinas.Add(rutina);
             }
         }
@@ -70,8 +70,8 @@ namespace UnityEngine
         {
             while(rutinas.Count > 0)
             {
-                Tiempo += 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
-                foreach(Rutina rutina in rutinas.Where(r => r.despertar <= Tiempo + 1e-9).ToList())
+                tiempo += 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
+                foreach(Rutina rutina in rutinas.Where(r => r.despertar <= tiempo + 1e-9).ToList())
                 {
                     rutinas.Remove(rutina);
                     Avanzar(rutina);
