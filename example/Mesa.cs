@@ -34,8 +34,8 @@ public static class Mesa
             Carta carta = objeto.AddComponent<Carta>();
             carta.tipo = tipos[i / 4];
             carta.valor = carta.tipo == 'A' ? 11 : Math.Min(i / 4 + 2, 10);
-            carta.spriteCara = Hijo(objeto, "Cara");
-            carta.spriteReverso = Hijo(objeto, "Reverso");
+            carta.spriteCara = Hijo(objeto, "Cara", false);
+            carta.spriteReverso = Hijo(objeto, "Reverso", false);
         }
         PManoJ = Casillas(-2f);
         PManoJSplit = Casillas(-4f);
@@ -66,8 +66,8 @@ public static class Mesa
         clickSound = Sonido();
         // Child 0 is the sound-on icon and child 1 the sound-off icon, both disabled.
         botonVolumen = Objeto("Volumen", true);
-        Hijo(botonVolumen, "Sonido").AddComponent<Image>().enabled = false;
-        Hijo(botonVolumen, "Silencio").AddComponent<Image>().enabled = false;
+        Hijo(botonVolumen, "Sonido", true).AddComponent<Image>().enabled = false;
+        Hijo(botonVolumen, "Silencio", true).AddComponent<Image>().enabled = false;
         cursorTexture = new Texture2D(32, 32);
 
         juego = Enlazar(Objeto("GameManager", true).AddComponent<GameManager>());
@@ -82,9 +82,9 @@ public static class Mesa
         return objeto;
     }
 
-    static GameObject Hijo(GameObject padre, string nombre)
+    static GameObject Hijo(GameObject padre, string nombre, bool activo)
     {
-        GameObject hijo = Objeto(nombre, false);
+        GameObject hijo = Objeto(nombre, activo);
         hijo.transform.SetParent(padre.transform);
         return hijo;
     }
