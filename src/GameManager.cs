@@ -299,8 +299,12 @@ public class GameManager : MonoBehaviour
         dineroApuesta *= 2;
         dineroEnJuegoTxt.GetComponent<Text>().text = "$" + dineroApuesta.ToString() + " en juego";
         PedirCarta(manoJugador, 0, PManoJ, true);
-        // Doubling gives exactly one card and then stands on the main hand.
-        Btn_pasar(1);
+        // Doubling gives exactly one card and then stands on the main hand, unless that card
+        // brought it to 21 or more and PedirCarta already stood.
+        if(manoJugador.Sum() < 21)
+        {
+            Btn_pasar(1);
+        }
         cartaSound.Play();
     }
 

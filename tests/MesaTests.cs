@@ -195,6 +195,14 @@ public class MesaTests
         Assert.Equal("¡Empate!", Mesa.veredictoTxt.text);
         Pulsar("Btn_Rejugar");
         Assert.Equal("Tu dinero: $500", Mesa.dineroTotalTxt.text);
+        // A double that goes over 21 is one loss: after seven the dealer still stands on 18.
+        Perder(6);
+        Repartir(10, 6);
+        Trucar(10);
+        Pulsar("Btn_doblar", "Btn_Rejugar");
+        Repartir(10, 9);
+        Pulsar("Btn_pasar 1");
+        Assert.Equal(new[] { 9, 9 }, Valores(Mesa.PManoC));
     }
 
     [Fact]
