@@ -134,7 +134,7 @@ public class GameManager : MonoBehaviour
         {
             // Dealt cards are found by position, so all of them are parked at the origin and
             // hidden.
-            carta.transform.position = new Vector3(0f, 0f, 0f);
+            carta.transform.position = Vector3.zero;
             carta.GetComponent<Carta>().Ocultar();
         }
     }

@@ -40,7 +40,7 @@ public class MesaTests
     static IEnumerable<Carta> Aparcadas()
     {
         return GameObject.FindGameObjectsWithTag("carta").Select(o => o.GetComponent<Carta>())
-            .Where(c => c.transform.position.Equals(new Vector3()));
+            .Where(c => c.transform.position.Equals(Vector3.zero));
     }
 
     /// <summary>
